@@ -9,7 +9,6 @@ using Plugin.Geolocator.Abstractions;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.Collections.Generic;
-using Rg.Plugins.Popup.Services;
 
 namespace QuavoRia
 {

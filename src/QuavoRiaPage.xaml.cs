@@ -1,4 +1,3 @@
-using Rg.Plugins.Popup.Services;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Xamarin.Forms;

@@ -1,0 +1,7 @@
+namespace QuavoRia
+{
+	public interface IVersionInformation
+	{
+		string GetVersionInformation();
+	}
+}
