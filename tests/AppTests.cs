@@ -19,21 +19,46 @@ public class AppTests
 		phone = new Phone();
 	}
 
-	static void Start(bool signedIn = false)
+	static void Start(string user = null, string password = null, string product = "")
 	{
-		File.Delete(Environment.GetEnvironmentVariable("PLUGIN_SETTINGS_FILE"));
-		if (signedIn)
+		var lease = user == null ? null : WebService.Login(user, password).Result;
+		phone.Invoke(() =>
 		{
-			Settings.IsLoggedIn = true;
-			Settings.Lease = WebService.Login("anna", "bikes4ever").Result;
-		}
-		phone.Alerts.Clear();
+			File.Delete(Environment.GetEnvironmentVariable("PLUGIN_SETTINGS_FILE"));
+			Settings.IsLoggedIn = lease != null;
+			Settings.Lease = lease ?? string.Empty;
+			Settings.SelectedProductSerial = product;
+			phone.Alerts.Clear();
+		});
 		phone.Start();
 	}
 
-	static void See(string text) => phone.WaitFor(() => phone.Screen?.Contains(text) == true);
+	static void Tab(int index) => phone.Invoke(() =>
+	{
+		var tabs = phone.App.MainPage is MasterDetailPage master ? (TabbedPage)((NavigationPage)master.Detail).RootPage : (TabbedPage)phone.App.MainPage;
+		tabs.CurrentPage = tabs.Children[index];
+	});
 
-	static T Find<T>(Func<T, bool> match) where T : Element => phone.Invoke(() => phone.Top.Descendants().OfType<T>().First(match));
+	static void Type(string placeholder, string text) => phone.Invoke(() => phone.Top.Descendants().OfType<Entry>().First(entry => entry.Placeholder == placeholder).Text = text);
+
+	static void Alerted(string title) => phone.WaitFor(() => phone.Alerts.Contains(title));
+
+	static void Menu(string title) => phone.Invoke(() =>
+	{
+		var list = ((MasterPage)((MasterDetailPage)phone.App.MainPage).Master).ListView;
+		list.SelectedItem = ((IEnumerable<MasterPageItem>)list.ItemsSource).First(item => item.Title == title);
+	});
+
+	static void Toolbar(string text) => phone.Invoke(() =>
+		phone.Top.Descendants().Prepend(phone.Top).OfType<Page>().SelectMany(page => page.ToolbarItems).Last(item => item.Text == text).Command.Execute(null));
+
+	static void TapView(Func<View, bool> match) => phone.Invoke(() =>
+	{
+		var view = phone.Top.Descendants().OfType<View>().Last(v => v.GestureRecognizers.Count > 0 && match(v));
+		((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
+	});
+
+	static void See(string text) => phone.WaitFor(() => phone.Screen?.Contains(text) == true);
 
 	static void Tap(string text) => phone.Invoke(() => ((IButtonController)phone.Top.Descendants().OfType<Button>().First(button => button.Text == text)).SendClicked());
 
@@ -67,5 +92,70 @@ public class AppTests
 			((SwitcherPageViewModel)carousel.BindingContext).CurrentPage = pages[1];
 			Assert.Equal(carousel.Width, carousel.ScrollX);
 		});
+	}
+
+	[Fact]
+	public void StoriesListsThePublicPostsNewestFirst()
+	{
+		Start();
+		Tab(1);
+		See("First ride to work");
+		Assert.True(phone.Screen.IndexOf("Muddy trail") < phone.Screen.IndexOf("First ride to work"));
+		Assert.DoesNotContain("New lights fitted", phone.Screen);
+	}
+
+	[Fact]
+	public void LoginStoresTheSessionAndShowsTheSignedInLayout()
+	{
+		Start();
+		Tab(2);
+		Type("Username", "anna");
+		Type("Password", "bikes4ever");
+		Tap("Login");
+		See("City bike");
+		Assert.IsType<LoggedInTabPage>(phone.App.MainPage);
+		Assert.True(phone.Invoke(() => Settings.IsLoggedIn && App.isLoggedIn));
+		Assert.Equal("anna", phone.Invoke(() => Settings.Username));
+		Assert.Equal(2, App.MyProducts.Count);
+	}
+
+	[Fact]
+	public void LoginWithAWrongPasswordOrAnEmptyFieldGivesAnAlertAndNoSession()
+	{
+		Start();
+		Tab(2);
+		Type("Username", "anna");
+		Tap("Login");
+		Alerted("Please enter your username and password");
+		Type("Password", "wrong");
+		Tap("Login");
+		Alerted("Wrong username or password");
+		Assert.False(phone.Invoke(() => Settings.IsLoggedIn));
+		Assert.IsType<QuavoRiaPage>(phone.App.MainPage);
+	}
+
+	[Fact]
+	public void SignedInStartShowsTheSelectedProductAndItsPosts()
+	{
+		Start("anna", "bikes4ever", "QR-1002");
+		See("Muddy trail");
+		Assert.Contains("tabs: [Product] | Stories | New post\n== ProductPage: Product", phone.Screen);
+		Assert.Contains("Mountain bike", phone.Screen);
+		Assert.DoesNotContain("First ride to work", phone.Screen);
+	}
+
+	[Fact]
+	public void MenuOpensMyProductsWhereATapSelectsAProduct()
+	{
+		Start("anna", "bikes4ever");
+		See("New lights fitted");
+		Assert.Equal("QR-1001", phone.Invoke(() => Settings.SelectedProductSerial));
+		Menu("My products");
+		See("== MyProductsPage");
+		TapView(view => view.Descendants().OfType<Label>().Any(label => label.Text == "Mountain bike"));
+		See("Muddy trail");
+		Assert.Equal("QR-1002", phone.Invoke(() => Settings.SelectedProductSerial));
+		Toolbar("Close");
+		phone.WaitFor(() => phone.Top is LoggedInTabPage);
 	}
 }

@@ -40,6 +40,8 @@ public class Phone : SynchronizationContext, IPlatformServices, ISystemResources
 		Invoke(() =>
 		{
 			Device.PlatformServices = this;
+			Device.SetIdiom(TargetIdiom.Phone);
+			Device.Info = new ScreenInfo();
 			DependencyService.RegisterSingleton<ISystemResourcesProvider>(this);
 			DependencyService.RegisterSingleton<IVersionInformation>(this);
 			DependencyService.RegisterSingleton<IFacebookShare>(this);
@@ -72,7 +74,10 @@ public class Phone : SynchronizationContext, IPlatformServices, ISystemResources
 		{
 			if (e.PropertyName == nameof(App.MainPage))
 			{
+				// A new main page closes the modal pages, as a phone's platform does.
 				Show(App.MainPage);
+				while (App.NavigationProxy.ModalStack.Count > 0)
+					App.NavigationProxy.PopModalAsync(false);
 				Send(App.MainPage, true);
 			}
 		};
@@ -136,7 +141,7 @@ public class Phone : SynchronizationContext, IPlatformServices, ISystemResources
 		foreach (var element in page.Descendants())
 			Attach(element);
 		page.DescendantAdded += (sender, e) => Attach(e.Element);
-		page.Layout(new Rectangle(0, 0, 360, 640));
+		page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
 	}
 
 	void Attach(Element element)
@@ -255,4 +260,11 @@ public class Phone : SynchronizationContext, IPlatformServices, ISystemResources
 	public void OpenUriAction(Uri uri) => throw new NotSupportedException();
 	public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
 	public void QuitApplication() => throw new NotSupportedException();
+
+	class ScreenInfo : DeviceInfo
+	{
+		public override Size PixelScreenSize => new Size(1080, 1920);
+		public override Size ScaledScreenSize => new Size(360, 640);
+		public override double ScalingFactor => 3;
+	}
 }
