@@ -1,7 +1,9 @@
+using System.Reflection;
 using QuavoRia;
 using QuavoRia.Controls;
 using QuavoRia.ViewModels;
 using Xamarin.Forms;
+using SkiaSharp;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,6 +19,11 @@ public class AppTests
 		Server.Start("http://127.0.0.1:5091");
 		Constants.WebServiceUrl = "http://127.0.0.1:5091";
 		phone = new Phone();
+		var pictures = Directory.CreateTempSubdirectory().FullName;
+		using var bitmap = new SKBitmap(800, 600);
+		bitmap.Erase(SKColors.Orange);
+		File.WriteAllBytes(Path.Combine(pictures, "ride.jpg"), SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 90).ToArray());
+		Environment.SetEnvironmentVariable("PLUGIN_MEDIA_FOLDER", pictures);
 	}
 
 	static void Start(string user = null, string password = null, string product = "")
@@ -29,7 +36,10 @@ public class AppTests
 			Settings.Lease = lease ?? string.Empty;
 			Settings.SelectedProductSerial = product;
 			phone.Alerts.Clear();
+			App.MyProducts = null;
 		});
+		// A new start, as in a new process: the pages of earlier starts hear no more messages.
+		typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 		phone.Start();
 	}
 
@@ -40,6 +50,16 @@ public class AppTests
 	});
 
 	static void Type(string placeholder, string text) => phone.Invoke(() => phone.Top.Descendants().OfType<Entry>().First(entry => entry.Placeholder == placeholder).Text = text);
+
+	static void TakePicture(string choice)
+	{
+		phone.Answers.Enqueue(choice);
+		TapView(view => view is Image);
+		See("== CropView");
+		Tap("Crop");
+	}
+
+	static void Toggle(int index, bool on) => phone.Invoke(() => phone.Top.Descendants().OfType<Switch>().ElementAt(index).IsToggled = on);
 
 	static void Alerted(string title) => phone.WaitFor(() => phone.Alerts.Contains(title));
 
@@ -156,6 +176,124 @@ public class AppTests
 		See("Muddy trail");
 		Assert.Equal("QR-1002", phone.Invoke(() => Settings.SelectedProductSerial));
 		Toolbar("Close");
+		phone.WaitFor(() => phone.Top is LoggedInTabPage);
+	}
+
+	[Fact]
+	public void ProfileUploadsACroppedResizedPictureAndLogoutEndsTheSession()
+	{
+		Start("ben", "nobike");
+		Menu("My profile");
+		See("ben@example.com");
+		Assert.Contains("picture nopicture.png", phone.Screen);
+		Assert.Contains($"Version: {typeof(App).Assembly.GetName().Version}", phone.Screen);
+		TakePicture("Choose picture");
+		Alerted("Your profile is updated");
+
+		Toolbar("Close");
+		Menu("My profile");
+		See("/imageThumb/");
+		var thumb = phone.Screen.Split(' ', '\n').First(word => word.Contains("/imageThumb/"));
+		using (var picture = SKBitmap.Decode(new HttpClient().GetByteArrayAsync(thumb).Result))
+			Assert.Equal((640, 640), (picture.Width, picture.Height));
+
+		phone.Answers.Enqueue(false);
+		Tap("Logout");
+		Alerted("Are you sure you want to logout?");
+		Assert.True(phone.Invoke(() => Settings.IsLoggedIn));
+		Tap("Logout");
+		See("Post pictures of your rides");
+		Assert.IsType<QuavoRiaPage>(phone.Top);
+		Assert.False(phone.Invoke(() => Settings.IsLoggedIn || App.isLoggedIn));
+	}
+
+	[Fact]
+	public void FacebookSignInStoresTheTokenAndHidesTheButton()
+	{
+		Start("ben", "nobike");
+		Menu("My profile");
+		Tap("Login with Facebook");
+		Alerted("You have now been authenticated with Facebook");
+		Assert.StartsWith("fb-", phone.Invoke(() => Settings.FacebookToken));
+		Toolbar("Close");
+		Menu("My profile");
+		See("ben@example.com");
+		Assert.DoesNotContain("Login with Facebook", phone.Screen);
+	}
+
+	[Fact]
+	public void RefusedFacebookSignInGivesAnAlertAndNoToken()
+	{
+		Start("ben", "nobike");
+		Menu("My profile");
+		phone.RefuseFacebookSignIn = true;
+		Tap("Login with Facebook");
+		Alerted("An error occurred authenticating with Facebook");
+		phone.RefuseFacebookSignIn = false;
+		Assert.Empty(phone.Invoke(() => Settings.FacebookToken));
+	}
+
+	[Fact]
+	public void NewPostIsKeptListedInStoriesAndSharedOnFacebook()
+	{
+		Start("anna", "bikes4ever");
+		See("City bike");
+		phone.Invoke(() => Settings.FacebookToken = "fb-token");
+		Environment.SetEnvironmentVariable("PLUGIN_GEOLOCATOR_POSITION", "59.5 10.25");
+		Tab(2);
+		See("== NewPostModalPage");
+		TakePicture("Take picture");
+		See("\n  picture\n");
+		phone.Invoke(() => phone.Top.Descendants().OfType<BorderEditor>().Single().Text = "Sunset ride");
+		Toggle(1, true);
+		Toggle(2, true);
+		Toolbar("Share");
+		Alerted("Post success");
+		See("- Sunset ride");
+		Assert.Contains("tabs: Product | [Stories] | New post", phone.Screen);
+		var share = phone.FacebookShares.Last();
+		Assert.Equal("Sunset ride #welovebwf", share["message"]);
+		using (var picture = SKBitmap.Decode(new HttpClient().GetByteArrayAsync(share["source"]).Result))
+			Assert.Equal((640, 640), (picture.Width, picture.Height));
+		Assert.Contains("\"text\":\"Sunset ride\",\"image\"", new HttpClient().GetStringAsync($"{Constants.WebServiceUrl}/posts/0").Result);
+	}
+
+	[Fact]
+	public void NewPostRefusalsGiveTheirAlertsAndUploadNothing()
+	{
+		Start("anna", "bikes4ever");
+		See("City bike");
+		Environment.SetEnvironmentVariable("PLUGIN_GEOLOCATOR_POSITION", null);
+		Tab(2);
+		See("== NewPostModalPage");
+		Toolbar("Share");
+		Alerted("You need to add a picture before you can share your post");
+		TakePicture("Choose picture");
+		See("\n  picture\n");
+		Toolbar("Share");
+		Alerted("You need to add some text before you can share your post");
+		phone.Invoke(() => phone.Top.Descendants().OfType<BorderEditor>().Single().Text = "Rainy ride");
+		Toggle(1, true);
+		phone.Answers.Enqueue(false);
+		Toolbar("Share");
+		Alerted("You have not authenticated with Facebook.");
+		phone.WaitFor(() => !phone.Top.Descendants().OfType<Switch>().ElementAt(1).IsToggled);
+		Toggle(2, true);
+		Toolbar("Share");
+		Alerted("Unable to get location. Disable 'Include location'");
+		Toggle(2, false);
+		phone.Invoke(() => Settings.SelectedProductSerial = "QR-9999");
+		Toolbar("Share");
+		Alerted("Post error");
+		Toggle(0, false);
+		Assert.False(phone.Invoke(() => phone.Top.Descendants().OfType<Switch>().ElementAt(1).IsEnabled));
+		Assert.Contains("== NewPostModalPage", phone.Screen);
+		Assert.DoesNotContain("Rainy ride", new HttpClient().GetStringAsync($"{Constants.WebServiceUrl}/posts/0").Result);
+
+		Start("ben", "nobike");
+		phone.WaitFor(() => App.MyProducts != null);
+		Tab(2);
+		Alerted("You don't have any products and can't make new posts");
 		phone.WaitFor(() => phone.Top is LoggedInTabPage);
 	}
 }

@@ -45,25 +45,25 @@ public class Phone : SynchronizationContext, IPlatformServices, ISystemResources
 			DependencyService.RegisterSingleton<ISystemResourcesProvider>(this);
 			DependencyService.RegisterSingleton<IVersionInformation>(this);
 			DependencyService.RegisterSingleton<IFacebookShare>(this);
-			MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
-			{
-				var accept = alert.Accept != null && (Answers.Count == 0 || (bool)Answers.Dequeue());
-				Alerts.Add(alert.Title);
-				Console.WriteLine($"[alert: {alert.Title} {alert.Message}] {(accept ? alert.Accept : alert.Cancel)}");
-				Post(state => alert.SetResult(accept), null);
-			});
-			MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) =>
-			{
-				var choice = Answers.Count > 0 ? (string)Answers.Dequeue() : sheet.Buttons.First();
-				Console.WriteLine($"[action sheet: {sheet.Title}] {choice}");
-				Post(state => sheet.SetResult(choice), null);
-			});
 		});
 	}
 
 	/// <summary>The platform's start of the app.</summary>
 	public void Start() => Invoke(() =>
 	{
+		MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
+		{
+			var accept = alert.Accept != null && (Answers.Count == 0 || (bool)Answers.Dequeue());
+			Alerts.Add(alert.Title);
+			Console.WriteLine($"[alert: {alert.Title} {alert.Message}] {(accept ? alert.Accept : alert.Cancel)}");
+			Post(state => alert.SetResult(accept), null);
+		});
+		MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) =>
+		{
+			var choice = Answers.Count > 0 ? (string)Answers.Dequeue() : sheet.Buttons.First();
+			Console.WriteLine($"[action sheet: {sheet.Title}] {choice}");
+			Post(state => sheet.SetResult(choice), null);
+		});
 		App = new App();
 		App.PropertyChanging += (sender, e) =>
 		{
