@@ -1,4 +1,3 @@
-using System.Reflection;
 using QuavoRia;
 using QuavoRia.Controls;
 using QuavoRia.ViewModels;
@@ -38,8 +37,6 @@ public class AppTests
 			phone.Alerts.Clear();
 			App.MyProducts = null;
 		});
-		// A new start, as in a new process: the pages of earlier starts hear no more messages.
-		typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 		phone.Start();
 	}
 

@@ -12,7 +12,6 @@ namespace QuavoRia.Controls
 	{
 		public enum IndicatorStyleEnum
 		{
-			None,
 			Dots
 		}
 

@@ -48,9 +48,10 @@ public class Phone : SynchronizationContext, IPlatformServices, ISystemResources
 		});
 	}
 
-	/// <summary>The platform's start of the app.</summary>
+	/// <summary>The platform's start of the app, as in a new process: the pages of earlier starts hear no more messages.</summary>
 	public void Start() => Invoke(() =>
 	{
+		typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 		MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
 		{
 			var accept = alert.Accept != null && (Answers.Count == 0 || (bool)Answers.Dequeue());
