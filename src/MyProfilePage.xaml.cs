@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -171,7 +172,7 @@ namespace QuavoRia
 			Navigation.PopModalAsync (true);
 		}
 
-		async void SetupMediaPicker()
+		async Task SetupMediaPicker()
 		{
 			if (_mediaPicker != null)
 				return;
@@ -201,9 +202,8 @@ namespace QuavoRia
 		}
 
 		async void takePicture() {
-			// SetupMediaPicker is async void and not awaited; on first use _mediaPicker may still
-			// be null when TakePhotoAsync runs, and the exception is then caught and logged.
-			SetupMediaPicker ();
+			// SetupMediaPicker is awaited, so _mediaPicker is set before TakePhotoAsync runs.
+			await SetupMediaPicker ();
 
 			if (Plugin.Media.CrossMedia.Current.IsCameraAvailable && Plugin.Media.CrossMedia.Current.IsTakePhotoSupported)
 			{
@@ -226,7 +226,7 @@ namespace QuavoRia
 		}
 
 		async void choosePicture() {
-			SetupMediaPicker ();
+			await SetupMediaPicker ();
 
 			if (Plugin.Media.CrossMedia.Current.IsPickPhotoSupported) {
 				try {

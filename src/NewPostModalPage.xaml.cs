@@ -188,7 +188,7 @@ namespace QuavoRia
 			}
 		}
 
-		async void SetupMediaPicker ()
+		async Task SetupMediaPicker ()
 		{
 			if (_mediaPicker != null)
 				return;
@@ -219,13 +219,14 @@ namespace QuavoRia
 						stream.WriteTo(outStream);
 					}
 
-					// This is set only after the resize and rewrite succeed. A failure leaves the
-					// previous state and is logged.
+					// This is set only after the resize and rewrite succeed. A failure clears it, so
+					// Share asks for a picture, and is logged.
 					hasPicture = true;
 				}
 			}
 			catch (Exception e)
 			{
+				hasPicture = false;
 				Console.WriteLine (e.Message);
 			}
 		}
@@ -234,7 +235,7 @@ namespace QuavoRia
 		{
 			await Task.Delay (100);
 
-			SetupMediaPicker ();
+			await SetupMediaPicker ();
 
 			if (CrossMedia.Current.IsCameraAvailable && CrossMedia.Current.IsTakePhotoSupported) {
 				try
@@ -267,7 +268,7 @@ namespace QuavoRia
 		{
 			await Task.Delay (100);
 
-			SetupMediaPicker ();
+			await SetupMediaPicker ();
 
 			if (CrossMedia.Current.IsPickPhotoSupported) {
 				try

@@ -193,6 +193,9 @@ public class AppTests
 		var thumb = phone.Screen.Split(' ', '\n').First(word => word.Contains("/imageThumb/"));
 		using (var picture = SKBitmap.Decode(new HttpClient().GetByteArrayAsync(thumb).Result))
 			Assert.Equal((640, 640), (picture.Width, picture.Height));
+		phone.Invoke(() => phone.Alerts.Clear());
+		TakePicture("Take picture");
+		Alerted("Your profile is updated");
 
 		phone.Answers.Enqueue(false);
 		Tap("Logout");

@@ -1,6 +1,6 @@
 // Stand-in for Xam.Plugin.Media (not served by any registry): the camera and the photo library hand
 // back a copy of the first picture in the folder that PLUGIN_MEDIA_FOLDER names; without that folder
-// the phone has neither.
+// the phone has neither. Initialize ends on a later turn of the UI thread, as a device's camera setup does.
 using System;
 using System.IO;
 using System.Linq;
@@ -52,7 +52,7 @@ namespace Plugin.Media
 	{
 		static string Folder => Environment.GetEnvironmentVariable("PLUGIN_MEDIA_FOLDER");
 
-		public Task<bool> Initialize() => Task.FromResult(true);
+		public async Task<bool> Initialize() { await Task.Yield(); return true; }
 		public bool IsCameraAvailable => Directory.Exists(Folder ?? string.Empty);
 		public bool IsTakePhotoSupported => IsCameraAvailable;
 		public bool IsPickPhotoSupported => IsCameraAvailable;
