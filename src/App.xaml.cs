@@ -73,16 +73,12 @@ namespace QuavoRia
 
 		public static async Task<ObservableCollection<Product>> GetUserProducts()
 		{
-            var result = await WebService.GetUserProducts();
-			return result;
+			return await WebService.GetUserProducts();
 		}
 
 		public static async Task<Collection<QuaritraPage>> GetPages()
 		{
-            var result = await WebService.GetPages();
-
-            return result;
-				
+			return await WebService.GetPages();
 		}
 	}
 }

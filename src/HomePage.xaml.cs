@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Acr.UserDialogs;
 using QuavoRia.Controls;
 using QuavoRia.ViewModels;
@@ -59,7 +58,7 @@ namespace QuavoRia
             if (firstLoad)
             {
                 // With no pages, the content is left as is, but the spinner is still hidden.
-                if (App.MyPages.ToList().Count > 0)
+                if (App.MyPages.Count > 0)
                 {
                     // The carousel and the dots both bind to the "Pages" and "CurrentPage" paths
                     // on this context.
