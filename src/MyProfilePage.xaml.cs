@@ -73,7 +73,7 @@ namespace QuavoRia
 			};
 			image.GestureRecognizers.Add(tapGestureImage);
 
-			logoutButton.Clicked += async (sender, ex) =>
+			logoutButton.Clicked += async (sender, e) =>
 			{
 				bool answer = await DisplayAlert("Are you sure you want to logout?", String.Empty, "Yes", "No");
 
@@ -150,8 +150,8 @@ namespace QuavoRia
 		async void patchUserData() {
 
 			if(ImageFile.Length > 0) {
-				byte[] b = File.ReadAllBytes (ImageFile);
-				user.imageData = Convert.ToBase64String (b);
+				byte[] imageBytes = File.ReadAllBytes (ImageFile);
+				user.imageData = Convert.ToBase64String (imageBytes);
 			}
 				
 			// The password is blanked before every patch, so the profile update never sends a
@@ -185,8 +185,8 @@ namespace QuavoRia
 		{
 			try {
 				if(ImageFile.Length > 0) {
-					byte[] b = File.ReadAllBytes (ImageFile);
-					byte[] data = ImageResizer.ResizeImage(b, Constants.ImageWidth, Constants.ImageHeight);
+					byte[] imageBytes = File.ReadAllBytes (ImageFile);
+					byte[] data = ImageResizer.ResizeImage(imageBytes, Constants.ImageWidth, Constants.ImageHeight);
 					MemoryStream stream = new MemoryStream(data);
 					image.Source = ImageSource.FromStream(() => stream);
 					// The resized bytes overwrite the picked file, so patchUserData reads and

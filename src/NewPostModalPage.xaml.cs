@@ -136,9 +136,7 @@ namespace QuavoRia
 			if (!publicSwitch.IsToggled)
 				access = 0;
 
-			var AppInfo = Utils.GetUserAgent();
-
-			var f = new Dictionary<string, string>
+			var post = new Dictionary<string, string>
 			{
 				{ "productId", Settings.SelectedProductSerial },
 				{ "title", string.Empty },
@@ -146,12 +144,12 @@ namespace QuavoRia
 				{ "imageData", base64Image },
 				{ "location", location },
 				{ "access", string.Format("{0}", access) },
-				{ "AppInfo", AppInfo.ToString() }
+				{ "AppInfo", Utils.GetUserAgent() }
 			};
 
 			var success = true;
 
-			var result = await WebService.SharePost (f);
+			var result = await WebService.SharePost (post);
 
 			// An empty response counts as failure. Any non-empty response is treated as success.
 			if (string.IsNullOrEmpty (result))
@@ -171,7 +169,7 @@ namespace QuavoRia
 					// Facebook message matches what was stored.
 					var res = JsonConvert.DeserializeObject<Dictionary<string, string>> (result);
 
-					var l = new Dictionary<string, string>
+					var facebookPost = new Dictionary<string, string>
 					{
 						{ "message", string.Format("{0} {1}", res["text"], "#welovebwf") },
 						{ "source", string.Format("{0}/image/{1}", Constants.WebServiceUrl, res["image"]) }
@@ -179,7 +177,7 @@ namespace QuavoRia
 						
 					var service = DependencyService.Get<IFacebookShare> (DependencyFetchTarget.GlobalInstance);
 
-					service.Share (l);
+					service.Share (facebookPost);
 				}
 
 				// The page closes only after a successful upload. On error it stays open so the
